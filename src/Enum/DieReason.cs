@@ -1,0 +1,1 @@
+public enum DieReason { Obstacle, Water, Air }
