@@ -310,6 +310,7 @@ namespace Level
         public void PickDiamond(Diamond diamond)
         {
             diamonds.Add(diamond);
+            events.PickDiamond.Invoke();
             diamond.gameObject.GetComponent<MeshRenderer>().enabled = false;
             for (int i = 0; i < diamondSettings.diamondEffect.Length; i++)
             {

@@ -1,7 +1,7 @@
 using UnityEngine;
 using DG.Tweening;
 
-public class Control1 : MonoBehaviour
+public class Control : MonoBehaviour
 {
     public float speed = 0.1f;
     public GameObject Actor;
