@@ -116,8 +116,9 @@ public static class Scenes
     // then a long run; checkpoint 1 waits after the step down.
     static void TrackerScene()
     {
-        Box("Ground", "Ground", V(-2, -1, -2), V(2, 0, 10));
+        Box("Ground", "Ground", V(-2, -1, -2), V(2, 0, 3));
         Box("Ground", "Ground", V(-2, -1, 3), V(12, 0, 9));
+        Box("Ground", "Ground", V(-2, -1, 9), V(2, 0, 12));
         Box("Ground", "Ground", V(12, -2, 0), V(24, -1, 9));
         Box("Ground", "Ground", V(14, -2, 9), V(60, -1, 80));
         Box("Wall", "Untagged", V(-2, 0, 11), V(2, 3, 12));

@@ -105,10 +105,10 @@ namespace UnityEngine
                     var o = all[i].Overlap(all[j]);
                     if (Math.Min(o.x, Math.Min(o.y, o.z)) >= -1e-3f) now.Add((all[i], all[j]));
                 }
-            foreach (var pair in now)
-                Message(pair, touching.Contains(pair) ? "Stay" : "Enter");
             foreach (var pair in touching.Where(p => !now.Contains(p) && p.Item1.live && p.Item2.live).ToList())
                 Message(pair, "Exit");
+            foreach (var pair in now)
+                Message(pair, touching.Contains(pair) ? "Stay" : "Enter");
             touching = now;
         }
 
