@@ -33,7 +33,7 @@ namespace UnityEngine
 
         public static void Load(string name)
         {
-            scene.Clear(); destroys.Clear(); routines.Clear();
+            scene.Clear(); destroys.Clear(); routines.Clear(); Physics.touching.Clear();
             Quit = false; sceneToLoad = null;
             builders[name]();
         }
@@ -59,7 +59,7 @@ namespace UnityEngine
             foreach (var b in live.Where(b => b.enabled && b.gameObject.activeInHierarchy)) Send(b, "Update");
             foreach (var r in routines.ToList())
                 if (!r.owner.activeInHierarchy) routines.Remove(r);
-                else if (frame > r.frame && Time.time >= r.wakeAt) { routines.Remove(r); Resume(r.routine, r.owner); }
+                else if (frame > r.frame && Time.time + 1e-4f >= r.wakeAt) { routines.Remove(r); Resume(r.routine, r.owner); }
             foreach (var b in Behaviours().ToList()) Send(b, "LateUpdate");
             frame++;
             Time.time += Time.deltaTime;

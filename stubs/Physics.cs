@@ -77,7 +77,7 @@ namespace UnityEngine
     public static class Physics
     {
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
+        internal static List<(Collider, Collider)> touching = new List<(Collider, Collider)>();
 
         internal static IEnumerable<Collider> Colliders() =>
             Host.scene.SelectMany(g => g.components).OfType<Collider>().Where(c => c.live);
@@ -97,7 +97,7 @@ namespace UnityEngine
 
             var all = Colliders().ToList();
             var isBody = all.Select(IsBody).ToArray();
-            var now = new HashSet<(Collider, Collider)>();
+            var now = new List<(Collider, Collider)>();
             for (int i = 0; i < all.Count; i++)
                 for (int j = i + 1; j < all.Count; j++)
                 {
