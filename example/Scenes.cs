@@ -195,7 +195,7 @@ public static class Scenes
         Buttons["quit"] = () => tracker.ResetLevel(false);
         Current = new Info(lineObject.transform, () => $"{(line.IsAlive ? "alive" : "dead")}, beat {beats.ActionElementID} at {beats.BPM} BPM" +
             (tracker.CheckpointScreen.activeSelf ? ", checkpoint screen" : tracker.GameOverScreen.activeSelf ? $", game over: {tracker.PercentDisplay.text}, gems {tracker.GemDisplay.text}" : ""), () =>
-            $"summary: alive {line.IsAlive}, crashed {line.Crashed}, {tracker.PercentDisplay.text}, gems {tracker.GemDisplay.text}, " +
+            $"summary: alive {line.IsAlive}, crashed {line.Crashed}, song percent {tracker.SongPrecentInTime * 100:0}%, " +
             $"song at {tracker.SongPlayer.time:0.00} s, trail pieces {GameObject.FindGameObjectsWithTag("Line").Length}, checkpoint {tracker.LastTouchedCheckpoint}");
     }
 

@@ -163,7 +163,7 @@ public class LevelTests
         Play.Clicks(0.5f, 1.9f, 5.5f);
         Play.Until(6);
         float z = line.position.z;
-        while (line.position.z - z < 1) { z = line.position.z; Play.Step(); }
+        for (int frame = 0; frame < 60 && line.position.z - z < 1; frame++) { z = line.position.z; Play.Step(); }
         Assert.Equal(3 + 5 / 60f, line.position.z - z, 3);
         Assert.True(control.IsAlice);
     }
