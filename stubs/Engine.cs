@@ -45,13 +45,11 @@ namespace UnityEngine
         public int layer;
         public bool activeSelf { get; private set; } = true;
 
-        public GameObject(string name = "GameObject") : this(name, true) { }
-
-        GameObject(string name, bool inScene)
+        public GameObject(string name = "GameObject")
         {
             this.name = name;
             transform = Attach(new Transform());
-            if (inScene) Host.scene.Add(this);
+            Host.scene.Add(this);
         }
 
         public GameObject gameObject => this;
@@ -82,7 +80,7 @@ namespace UnityEngine
         // A copy with its tag, layer, active state, transform, children and components; it joins the scene.
         internal GameObject Copy(Transform parent)
         {
-            var copy = new GameObject(name, true) { tag = tag, layer = layer, activeSelf = activeSelf };
+            var copy = new GameObject(name) { tag = tag, layer = layer, activeSelf = activeSelf };
             copy.transform.parent = parent;
             copy.transform.localPosition = transform.localPosition;
             copy.transform.localRotation = transform.localRotation;
@@ -171,8 +169,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
             position += relativeTo == Space.Self ? rotation * translation : translation;
@@ -187,9 +183,8 @@ namespace UnityEngine
     // What Unity's loader does for a component: serialized fields left null get their empty value.
     static class Serialized
     {
-        internal static T Fill<T>(T target, int depth = 0)
+        internal static T Fill<T>(T target)
         {
-            if (depth > 8) return target;
             foreach (var f in target.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(target) != null) continue;
@@ -197,7 +192,7 @@ namespace UnityEngine
                 if (t == typeof(string)) f.SetValue(target, "");
                 else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
                 else if (t.IsClass && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(t) && t.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(target, Fill(Activator.CreateInstance(t), depth + 1));
+                    f.SetValue(target, Fill(Activator.CreateInstance(t)));
             }
             return target;
         }

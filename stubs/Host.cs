@@ -59,7 +59,7 @@ namespace UnityEngine
             foreach (var b in live.Where(b => b.enabled && b.gameObject.activeInHierarchy)) Send(b, "Update");
             foreach (var r in routines.ToList())
                 if (!r.owner.activeInHierarchy) routines.Remove(r);
-                else if (frame > r.frame && Time.time + 1e-4f >= r.wakeAt) { routines.Remove(r); Resume(r.routine, r.owner); }
+                else if (frame > r.frame && Time.time + 1e-4f >= r.wakeAt) { routines.Remove(r); Run(r.routine, r.owner); }
             foreach (var b in Behaviours().ToList()) Send(b, "LateUpdate");
             frame++;
             Time.time += Time.deltaTime;
@@ -83,9 +83,7 @@ namespace UnityEngine
         static IEnumerable<MonoBehaviour> Behaviours() => scene.Where(g => g.activeInHierarchy)
             .SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.enabled);
 
-        internal static void Run(IEnumerator routine, GameObject owner) => Resume(routine, owner);
-
-        static void Resume(IEnumerator routine, GameObject owner)
+        internal static void Run(IEnumerator routine, GameObject owner)
         {
             try
             {

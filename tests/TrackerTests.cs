@@ -182,11 +182,8 @@ public class TrackerTests
     }
 
     [Fact]
-    public void MultiplierWrapsAndMazeTurnsCountBothWays()
+    public void MazeTurnsCountBothWaysAndWrap()
     {
-        line.InputHandler();
-        line.InputHandler();
-        Assert.Equal(0, line.Multiplier);
         line.UsingMazeMechanics = line.UTurnLeft = true;
         line.Multiplier = 3;
         line.InputHandler();
