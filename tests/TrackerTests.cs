@@ -42,6 +42,14 @@ public class TrackerTests
         Play.Clicks(2.5f);
         Assert.Equal(0, line.transform.eulerAngles.y, 2);
         Assert.Equal(0, line.Multiplier);
+
+        // A turn on the last frame over the upper floor: the new piece is placed while the line is in the air.
+        Load();
+        Play.Clicks(0.5f, 1.5f, 3.5833f);
+        var newPiece = GameObject.FindGameObjectsWithTag("Line")[^1].transform;
+        Play.Step();
+        Assert.True(line.CanDetectInput);
+        Assert.Equal(line.LineEmitter.position, newPiece.position);
     }
 
     [Fact]

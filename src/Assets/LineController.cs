@@ -140,7 +140,7 @@ public class LineController : MonoBehaviour
 
     public IEnumerator ArrayFix()       //Array Fix Function
     {
-        Instantiate(LineStretch, LineEmitter.position, (transform.rotation));
+        Transform newStretch = Instantiate(LineStretch, LineEmitter.position, (transform.rotation));
         
         CanDetectInput = false;
 
@@ -148,7 +148,7 @@ public class LineController : MonoBehaviour
 
         LineListID += 1;
 
-        LineContainer[LineListID].transform.position = LineEmitter.transform.position;
+        newStretch.position = LineEmitter.transform.position;
 
         CanDetectInput = true;
     }
