@@ -107,8 +107,8 @@ public static class Scenes
         ending.OpenSize = 100;
         ending.OpenSpeed = 1;
         Box("Win", "Untagged", V(12, -1, 22), V(22, 1, 23), true).AddComponent<EndingWinTrigger>();
-        Current = new Info(line.transform, () => control.IsAlice ? "alive" : "dead", () =>
-            $"summary: alive {control.IsAlice}, moving {control.IsMoving}, diamond picked {diamond.GetComponent<Diamond>().picked}, " +
+        Current = new Info(line.transform, () => control.IsAlive ? "alive" : "dead", () =>
+            $"summary: alive {control.IsAlive}, moving {control.IsMoving}, diamond picked {diamond.GetComponent<Diamond>().picked}, " +
             $"ending reached {!control.canTouch}, doors at z {ending.endingLeft.localPosition.z:0.00} / {ending.endingRight.localPosition.z:0.00}");
     }
 

@@ -88,7 +88,7 @@ public class LevelTests
         Play.Clicks(2.7f);
         Play.For(0.5f);
         Assert.Equal(1, died);
-        Assert.False(control.IsAlice);
+        Assert.False(control.IsAlive);
         Assert.False(control.IsMoving);
         Assert.Equal(stoppedAt, line.position);
         Assert.Equal(0, line.localEulerAngles.y, 2);
@@ -150,7 +150,7 @@ public class LevelTests
         Assert.Equal(-1, ending.endingLeft.localPosition.z, 3);
         Assert.Equal(1, ending.endingRight.localPosition.z, 3);
         Assert.False(control.IsMoving);
-        Assert.True(control.IsAlice);
+        Assert.True(control.IsAlive);
         var end = line.position;
         Play.Clicks(8.5f);
         Assert.Equal(end, line.position);
@@ -165,7 +165,7 @@ public class LevelTests
         float z = line.position.z;
         for (int frame = 0; frame < 60 && line.position.z - z < 1; frame++) { z = line.position.z; Play.Step(); }
         Assert.Equal(3 + 5 / 60f, line.position.z - z, 3);
-        Assert.True(control.IsAlice);
+        Assert.True(control.IsAlive);
     }
 
     [Fact]
@@ -174,7 +174,7 @@ public class LevelTests
         control.mainLine.noClip = true;
         Play.Clicks(0.5f);
         Play.Until(2.6f);
-        Assert.True(control.IsAlice);
+        Assert.True(control.IsAlive);
         Assert.True(control.IsMoving);
     }
 
@@ -184,7 +184,7 @@ public class LevelTests
         Play.Clicks(0.5f);
         control.Die(DieReason.Water);
         Assert.True(control.IsMoving);
-        Assert.False(control.IsAlice);
+        Assert.False(control.IsAlive);
         Assert.Equal(1, Play.Printed("sound: die of water"));
         Assert.Equal(1, Play.Count("Water splash"));
         Play.Load("level");

@@ -22,7 +22,7 @@ namespace Level
             }
         }
 
-        bool alice = true;
+        bool alive = true;
         
         #region use
         
@@ -36,7 +36,7 @@ namespace Level
             }
             set
             {
-                if (!alice)
+                if (!alive)
                 {
                     return;
                 }
@@ -44,15 +44,15 @@ namespace Level
             }
         }
 
-        public bool IsAlice
+        public bool IsAlive
         {
             get
             {
-                return alice;
+                return alive;
             }
             set
             {
-                alice = value;
+                alive = value;
             }
         }
 
@@ -209,7 +209,7 @@ namespace Level
         public void Die(DieReason dieReason)
         {
             events.Die.Invoke();
-            IsAlice = false;
+            IsAlive = false;
             sounds.audio.Pause();
             switch (dieReason)
             {
@@ -256,7 +256,7 @@ namespace Level
 
         private void Update()
         {
-            if (IsAlice && canTouch)
+            if (IsAlive && canTouch)
             {
                 if (Input.GetMouseButtonDown(0))
                 {
