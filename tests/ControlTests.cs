@@ -19,7 +19,7 @@ public class ControlTests
     static int Shards() => GameObject.FindGameObjectsWithTag("Untagged").Count(g => g.name == "Cube" && g.GetComponent<Rigidbody>() != null);
 
     [Fact]
-    public void C1_ClickStartsTheRunThatLaysTilesTurnsAndLands()
+    public void ClickStartsTheRunThatLaysTilesTurnsAndLands()
     {
         Play.Step();
         Assert.False(control.cam.enabled);
@@ -43,7 +43,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void C2_ObstacleKillsThrowsShardsAndFadesTheMusic()
+    public void ObstacleKillsThrowsShardsAndFadesTheMusic()
     {
         Play.Clicks(0.5f);
         Play.Until(2.2f);
@@ -58,7 +58,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void C3_GemAndCrownsAreCollected()
+    public void GemAndCrownsAreCollected()
     {
         var gem = GameObject.FindGameObjectsWithTag("gem")[0];
         Play.Clicks(0.5f);
@@ -80,7 +80,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void C4_FinishStopsTurningAndTheEndPlaysTheCrownSoundOnce()
+    public void FinishStopsTurningAndTheEndPlaysTheCrownSoundOnce()
     {
         Play.Clicks(0.5f, 1.7f, 4.35f);
         Play.Until(5.2f);
@@ -96,7 +96,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void C5_TriggerEnterAnimatesOnceThePlayerEnters()
+    public void TriggerEnterAnimatesOnceThePlayerEnters()
     {
         var gate = Play.Find<TriggerEnter>();
         Play.Step();
@@ -109,7 +109,7 @@ public class ControlTests
     }
 
     [Fact]
-    public void C6_DestroyAfterRemovesTheOrb()
+    public void DestroyAfterRemovesTheOrb()
     {
         Play.Clicks(0.5f);
         Play.Until(1.05f);

@@ -18,7 +18,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L1_FirstClickStartsTheRun()
+    public void FirstClickStartsTheRun()
     {
         int started = 0, moving = 0;
         control.events.StartGame.AddListener(() => started++);
@@ -35,7 +35,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L2_ClickTurnsAndStartsATailThatStretches()
+    public void ClickTurnsAndStartsATailThatStretches()
     {
         int turns = 0;
         control.events.OnTurn.AddListener(() => turns++);
@@ -55,7 +55,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L3_FirstContactAndLandingStopFlyingLeavingStartsIt()
+    public void FirstContactAndLandingStopFlyingLeavingStartsIt()
     {
         int stops = 0, starts = 0;
         control.events.StopToFly.AddListener(() => stops++);
@@ -78,7 +78,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L4_ObstacleKillsAndStopsTheLine()
+    public void ObstacleKillsAndStopsTheLine()
     {
         int died = 0;
         control.events.Die.AddListener(() => died++);
@@ -98,7 +98,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L5_DiamondSpinsAndIsPickedOnce()
+    public void DiamondSpinsAndIsPickedOnce()
     {
         var diamond = Play.Find<Diamond>();
         int picked = 0;
@@ -123,7 +123,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L6_CameraFollowsOnlyWhileFollowing()
+    public void CameraFollowsOnlyWhileFollowing()
     {
         var camera = Play.Find<CameraFollow>().transform;
         Play.Clicks(0.5f);
@@ -138,7 +138,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L7_EndingOpensTheDoorsAndWins()
+    public void EndingOpensTheDoorsAndWins()
     {
         var ending = Play.Find<Ending>();
         Play.Clicks(0.5f, 1.9f, 5.5f);
@@ -158,7 +158,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void L8_TeleportMovesTheLineAhead()
+    public void TeleportMovesTheLineAhead()
     {
         Play.Clicks(0.5f, 1.9f, 5.5f);
         Play.Until(6);

@@ -20,7 +20,7 @@ public class TrackerTests
     bool Prompt(string state) => tracker.KeyPromptAnimator.GetCurrentAnimatorStateInfo(0).IsName(state);
 
     [Fact]
-    public void T1_LineMovesForwardAndClickTurnsWithANewTrailPiece()
+    public void LineMovesForwardAndClickTurnsWithANewTrailPiece()
     {
         Play.Clicks(0.5f);
         Play.For(0.5f);
@@ -53,7 +53,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T2_RunningIntoTheWallCrashes()
+    public void RunningIntoTheWallCrashes()
     {
         Play.Clicks(0.5f);
         Play.Until(2.4f);
@@ -63,7 +63,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T3_LeavingStayingAndLandingOnTheGround()
+    public void LeavingStayingAndLandingOnTheGround()
     {
         Play.Clicks(0.5f);
         Play.For(0.3f);
@@ -83,7 +83,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T4_PromptStartPercentAndGameOver()
+    public void PromptStartPercentAndGameOver()
     {
         tracker.LastTouchedCheckpoint = 0;
         tracker.Gems = 4;
@@ -107,7 +107,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T5_CheckpointPutsTheLineBackAndTheNextStartRestoresIt()
+    public void CheckpointPutsTheLineBackAndTheNextStartRestoresIt()
     {
         Play.Clicks(0.5f);
         Play.Until(2.5f);
@@ -132,7 +132,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T6_RestartReloadsTheSceneAndQuitQuits()
+    public void RestartReloadsTheSceneAndQuitQuits()
     {
         tracker.ResetLevel(true);
         Assert.True(tracker.Fader.GetCurrentAnimatorStateInfo(0).IsName("Fade In"));
@@ -150,7 +150,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T7_CameraPivotKeepsItsOffset()
+    public void CameraPivotKeepsItsOffset()
     {
         var camera = tracker.cameraPivot.transform;
         var offset = camera.position - line.transform.position;
@@ -165,7 +165,7 @@ public class TrackerTests
     }
 
     [Fact]
-    public void T8_BeatsRunTheTranscript()
+    public void BeatsRunTheTranscript()
     {
         var beats = Play.Find<BeatAutomater>();
         beats.BPM = 120;
