@@ -60,7 +60,7 @@ public static class Scenes
     static GameControl.EffectSettings Effect(string name, float lifeTime) =>
         new GameControl.EffectSettings { effect = Prefab(name), lifeTime = lifeTime };
 
-    // Part 1: the upper floor with a turn, a step down to the lower floor, a diamond, a second turn,
+    // The level scene: the upper floor with a turn, a step down to the lower floor, a diamond, a second turn,
     // a teleport, the Ending with its doors and the win trigger. An Obstacle waits behind each turn.
     static void LevelScene()
     {
@@ -112,7 +112,7 @@ public static class Scenes
             $"ending reached {!control.canTouch}, doors at z {ending.endingLeft.localPosition.z:0.00} / {ending.endingRight.localPosition.z:0.00}");
     }
 
-    // Part 2: a turn on the upper floor, a step down, a wall that a line that does not turn runs into,
+    // The tracker scene: a turn on the upper floor, a step down, a wall that a line that does not turn runs into,
     // then a long run; checkpoint 1 waits after the step down.
     static void TrackerScene()
     {
@@ -199,7 +199,7 @@ public static class Scenes
             $"song at {tracker.SongPlayer.time:0.00} s, trail pieces {GameObject.FindGameObjectsWithTag("Line").Length}, checkpoint {tracker.LastTouchedCheckpoint}");
     }
 
-    // Part 3: the actor runs along +x, turns to +z, drops to a lower floor and turns back to +x; it
+    // The control scene: the actor runs along +x, turns to +z, drops to a lower floor and turns back to +x; it
     // passes a gem, three crowns, Finish and end. A wrong turn reaches the outofbound, the obstacle or the water.
     static void ControlScene()
     {
